@@ -26,21 +26,27 @@ namespace OculusTrayTool
             // overwrites any earlier copy.
             client.DownloadFile(new Uri(url), Dest);
             var file = new StreamReader(Dest);
-            while (file.Peek() != -1)
+            try
             {
-                string line = file.ReadLine();
-                // Every line containing "version" in any case overwrites the value, so the last
-                // matching line wins; with no match the previous value is kept.
-                if (line.ToLower().Contains("version"))
+                while (file.Peek() != -1)
                 {
-                    string[] tokens = Strings.Split(line, "=", -1, CompareMethod.Binary);
-                    // Takes the text after the first "="; a line such as "version = 12" gives 12.
-                    IconsDropboxDBVersion = Conversions.ToInteger(tokens[1].Trim());
-                    if (MyProject.Forms.FrmMain.dbg) Log.WriteToLog("Icons DB version available: " + Conversions.ToString(IconsDropboxDBVersion));
+                    string line = file.ReadLine();
+                    // Every line containing "version" in any case overwrites the value, so the last
+                    // matching line wins; with no match the previous value is kept.
+                    if (line.ToLower().Contains("version"))
+                    {
+                        string[] tokens = Strings.Split(line, "=", -1, CompareMethod.Binary);
+                        // Takes the text after the first "="; a line such as "version = 12" gives 12.
+                        IconsDropboxDBVersion = Conversions.ToInteger(tokens[1].Trim());
+                        if (MyProject.Forms.FrmMain.dbg) Log.WriteToLog("Icons DB version available: " + Conversions.ToString(IconsDropboxDBVersion));
+                    }
                 }
             }
-            file.Close();
-            File.Delete(Dest);
+            finally
+            {
+                file.Close();
+                File.Delete(Dest);
+            }
         }
 
         public static bool CheckIconDB()
@@ -62,11 +68,16 @@ namespace OculusTrayTool
 
                     if (OpenDB)
                     {
-                        MyProject.Forms.frmLibrary.IconsLocalDBVersion = GetDBVersion(MyProject.Forms.frmLibrary.Iconscnn);
+                        try
+                        {
+                            MyProject.Forms.frmLibrary.IconsLocalDBVersion = GetDBVersion(MyProject.Forms.frmLibrary.Iconscnn);
 
-                        if (MyProject.Forms.FrmMain.dbg) Log.WriteToLog("Local Icons DB version is " + Conversions.ToString(MyProject.Forms.frmLibrary.IconsLocalDBVersion));
-
-                        MyProject.Forms.frmLibrary.Iconscnn.Close();
+                            if (MyProject.Forms.FrmMain.dbg) Log.WriteToLog("Local Icons DB version is " + Conversions.ToString(MyProject.Forms.frmLibrary.IconsLocalDBVersion));
+                        }
+                        finally
+                        {
+                            MyProject.Forms.frmLibrary.Iconscnn.Close();
+                        }
 						
 						// The collection after closing lets finalizers release leftover SQLite
 						// handles, so the file can then be replaced.
@@ -99,7 +110,7 @@ namespace OculusTrayTool
 
             // Only the first column of the first row of Ver is used; an empty table leaves the
             // version at 0.
-            var sqCommand = new SQLiteCommand("SELECT * From Ver", sqConnection);
+            using (var sqCommand = new SQLiteCommand("SELECT * From Ver", sqConnection))
             {
                 using (SQLiteDataReader sqReader = sqCommand.ExecuteReader())
                 {

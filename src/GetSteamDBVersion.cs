@@ -24,20 +24,26 @@ namespace OculusTrayTool
             // Several matching lines leave the last value; a line without "=" leaves no second
             // token to parse.
             var file = new StreamReader(Dest);
-            while (file.Peek() != -1)
+            try
             {
-                string line = file.ReadLine();
-                // Lower-casing first makes the match case-insensitive, so "Version" and "VERSION"
-                // both qualify.
-                if (line.ToLower().Contains("version"))
+                while (file.Peek() != -1)
                 {
-                    string[] tokens = Strings.Split(line, "=", -1, CompareMethod.Binary);
-                    DropboxDBVersion = Conversions.ToInteger(tokens[1].Trim());
-                    if (MyProject.Forms.FrmMain.dbg) Log.WriteToLog("Steam DB version available: " + Conversions.ToString(DropboxDBVersion));
+                    string line = file.ReadLine();
+                    // Lower-casing first makes the match case-insensitive, so "Version" and "VERSION"
+                    // both qualify.
+                    if (line.ToLower().Contains("version"))
+                    {
+                        string[] tokens = Strings.Split(line, "=", -1, CompareMethod.Binary);
+                        DropboxDBVersion = Conversions.ToInteger(tokens[1].Trim());
+                        if (MyProject.Forms.FrmMain.dbg) Log.WriteToLog("Steam DB version available: " + Conversions.ToString(DropboxDBVersion));
+                    }
                 }
             }
-            file.Close();
-            File.Delete(Dest);
+            finally
+            {
+                file.Close();
+                File.Delete(Dest);
+            }
         }
 
         public static bool CheckSteamDB()
@@ -59,9 +65,15 @@ namespace OculusTrayTool
 
                     if (OpenDB)
                     {
-                        MyProject.Forms.frmLibrary.LocalDBVersion = GetDBVersion(MyProject.Forms.frmLibrary.Steamcnn);
-                        if (MyProject.Forms.FrmMain.dbg) Log.WriteToLog("Local Steam DB version is " + Conversions.ToString(MyProject.Forms.frmLibrary.LocalDBVersion));
-                        MyProject.Forms.frmLibrary.Steamcnn.Close();
+                        try
+                        {
+                            MyProject.Forms.frmLibrary.LocalDBVersion = GetDBVersion(MyProject.Forms.frmLibrary.Steamcnn);
+                            if (MyProject.Forms.FrmMain.dbg) Log.WriteToLog("Local Steam DB version is " + Conversions.ToString(MyProject.Forms.frmLibrary.LocalDBVersion));
+                        }
+                        finally
+                        {
+                            MyProject.Forms.frmLibrary.Steamcnn.Close();
+                        }
 
 						// Closing alone may leave the file held by unfinalized SQLite objects
 						// until these calls run.
@@ -92,7 +104,7 @@ namespace OculusTrayTool
         {
             int retVal = 0;
 
-            var sqCommand = new SQLiteCommand("SELECT * From Ver", sqConnection);
+            using (var sqCommand = new SQLiteCommand("SELECT * From Ver", sqConnection))
             {
                 using (SQLiteDataReader sqReader = sqCommand.ExecuteReader())
                 {

@@ -1,6 +1,7 @@
 using OculusTrayTool;
 using OculusTrayTool.My;
 using System;
+using System.Data;
 using System.Data.SQLite;
 using System.IO;
 using Xunit;
@@ -43,6 +44,10 @@ public class DBVersionTests
         GetSteamDBVersion.GetVersionFile(VersionFileUrl("name = steam\nVersion = 5\nsize = 300\n"));
         Assert.Equal(5, GetSteamDBVersion.DropboxDBVersion);
         Assert.False(File.Exists(Dir + "\\dbversion.txt"));
+
+        // A version line with no "=" fails, and the file is still closed and removed.
+        Assert.Throws<IndexOutOfRangeException>(() => GetSteamDBVersion.GetVersionFile(VersionFileUrl("version 6\n")));
+        Assert.False(File.Exists(Dir + "\\dbversion.txt"));
     }
 
     [Fact]
@@ -51,6 +56,11 @@ public class DBVersionTests
         MakeDB("steam.db", 12);
         Assert.True(GetSteamDBVersion.CheckSteamDB());
         Assert.Equal(12, MyProject.Forms.frmLibrary.LocalDBVersion);
+
+        // A steam.db that is not a database fails the query, and the connection is still closed.
+        File.WriteAllText(Path.Combine(Dir, "steam.db"), "not a database");
+        Assert.Throws<SQLiteException>(() => GetSteamDBVersion.CheckSteamDB());
+        Assert.Equal(ConnectionState.Closed, MyProject.Forms.frmLibrary.Steamcnn.State);
 
         File.WriteAllBytes(Path.Combine(Dir, "steam.db"), new byte[0]);
         Assert.False(GetSteamDBVersion.CheckSteamDB());
@@ -61,6 +71,9 @@ public class DBVersionTests
     {
         GetIconsDBVersion.GetVersionFile(VersionFileUrl("version = 2\nVERSION = 9\n"));
         Assert.Equal(9, GetIconsDBVersion.IconsDropboxDBVersion);
+
+        Assert.ThrowsAny<InvalidCastException>(() => GetIconsDBVersion.GetVersionFile(VersionFileUrl("version = x\n")));
+        Assert.False(File.Exists(Dir + "\\iconsdbversion.txt"));
     }
 
     [Fact]
@@ -74,6 +87,10 @@ public class DBVersionTests
         MakeDB("icons.db", null);
         Assert.True(GetIconsDBVersion.CheckIconDB());
         Assert.Equal(0, MyProject.Forms.frmLibrary.IconsLocalDBVersion);
+
+        File.WriteAllText(Path.Combine(Dir, "icons.db"), "not a database");
+        Assert.Throws<SQLiteException>(() => GetIconsDBVersion.CheckIconDB());
+        Assert.Equal(ConnectionState.Closed, MyProject.Forms.frmLibrary.Iconscnn.State);
 
         File.Delete(Path.Combine(Dir, "icons.db"));
         Assert.False(GetIconsDBVersion.CheckIconDB());
