@@ -21,7 +21,7 @@ namespace OculusTrayTool
 
         public static void GetVersionFile(string url)
         {
-            string Dest = OculusTrayTool.My.MyProject.Application.Info.DirectoryPath + "\\iconsdbversion.txt";
+            string Dest = MyProject.Application.Info.DirectoryPath + "\\iconsdbversion.txt";
             // The file is saved next to the executable and removed after reading, so each call
             // overwrites any earlier copy.
             client.DownloadFile(new Uri(url), Dest);

@@ -19,7 +19,7 @@ namespace OculusTrayTool
 
         public static void GetVersionFile(string url)
         {
-            string Dest = OculusTrayTool.My.MyProject.Application.Info.DirectoryPath + "\\dbversion.txt";
+            string Dest = MyProject.Application.Info.DirectoryPath + "\\dbversion.txt";
             client.DownloadFile(new Uri(url), Dest);
             // Several matching lines leave the last value; a line without "=" leaves no second
             // token to parse.
