@@ -64,9 +64,7 @@ namespace OculusTrayTool
                 {
                     if (MyProject.Forms.FrmMain.dbg) Log.WriteToLog("icons.db looks OK at " + Conversions.ToString(length) + " bytes");
 
-                    bool OpenDB = MyProject.Forms.frmLibrary.OpenIconsDB();
-
-                    if (OpenDB)
+                    if (MyProject.Forms.frmLibrary.OpenIconsDB())
                     {
                         try
                         {

@@ -61,9 +61,7 @@ namespace OculusTrayTool
                 {
                     if (MyProject.Forms.FrmMain.dbg) Log.WriteToLog("steam.db looks OK at " + Conversions.ToString(length) + " bytes");
 
-                    bool OpenDB = MyProject.Forms.frmLibrary.OpenSteamDB();
-
-                    if (OpenDB)
+                    if (MyProject.Forms.frmLibrary.OpenSteamDB())
                     {
                         try
                         {
